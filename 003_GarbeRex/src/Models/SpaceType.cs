@@ -1,0 +1,13 @@
+namespace GarbeRex.Models
+{
+    /// <summary>
+    /// Kinds of bookable space.
+    /// </summary>
+    public enum SpaceType
+    {
+        Room,
+        Desk,
+        Informal,
+        Unknown
+    }
+}
