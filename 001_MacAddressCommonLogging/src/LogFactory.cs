@@ -13,5 +13,28 @@ namespace MacAddress.Common.Logging
         /// Lock object for creating the shared logger.
         /// </summary>
         private static readonly object syncRoot = new Object();
+
+        /// <summary>
+        /// The shared logger, created once and configured from the program's config file.
+        /// </summary>
+        public static ILog Logger
+        {
+            get
+            {
+                if (logger == null)
+                {
+                    lock (syncRoot)
+                    {
+                        if (logger == null)
+                        {
+                            log4net.Config.XmlConfigurator.Configure();
+                            logger = LogManager.GetLogger(typeof(LogFactory));
+                        }
+                    }
+                }
+
+                return logger;
+            }
+        }
     }
 }
