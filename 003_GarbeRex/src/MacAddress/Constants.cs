@@ -11,7 +11,7 @@ namespace MacAddress
         /// Relative request paths are resolved against this base, so the trailing slash must stay.
         /// Without it the final "api" segment would be replaced.
         /// </summary>
-        public const string ApiUrl = "https://app.deskbooking.example/api/";
+        public static readonly string ApiUrl = System.Configuration.ConfigurationManager.AppSettings["ApiUrl"];
 
         #endregion WebApi URLs, Headers
 

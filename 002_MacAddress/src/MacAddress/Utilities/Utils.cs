@@ -13,7 +13,7 @@ namespace MacAddress.Utilities
             try
             {
                 using (var client = new WebClient())
-                using (client.OpenRead("http://google.com/generate_204"))
+                using (client.OpenRead(System.Configuration.ConfigurationManager.AppSettings["InternetCheckUrl"]))
                     return true;
             }
             catch
