@@ -39,7 +39,7 @@ namespace MacAddress
                 // An unhandled UI-thread exception restarts the app: it launches the executable
                 // from the startup folder, then kills this process, so the tray tool never stays
                 // stopped.
-                System.Diagnostics.Process.Start(Application.StartupPath + "\\MacAddress.exe");
+                System.Diagnostics.Process.Start(System.IO.Path.Combine(Application.StartupPath, "MacAddress.exe"));
                 System.Diagnostics.Process.GetCurrentProcess().Kill();
             }
             catch (Exception exc)
