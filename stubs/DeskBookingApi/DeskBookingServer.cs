@@ -55,12 +55,12 @@ namespace DeskBookingApi
                     {
                         Handle(await listener.GetContextAsync());
                     }
-                    catch (Exception ex) when (listener.IsListening)
+                    catch (Exception ex)
                     {
-                        output.WriteLine("error: " + ex.Message);
-                    }
-                    catch (Exception)
-                    {
+                        if (listener.IsListening)
+                        {
+                            output.WriteLine("error: " + ex.Message);
+                        }
                     }
                 }
             });

@@ -85,7 +85,7 @@ namespace MacAddress.Tests
         private static void UseUnknownApiKey()
         {
             Settings.Default.ApiAccessKey = "unknown-key";
-            WebApiService.Instance.ApiRequiredInfo.ApiAccessKey = "unknown-key";
+            WebApiService.Instance.ApiRequiredInfo = new ApiRequiredInfo { ApiAccessKey = "unknown-key" };
         }
 
         [Fact]
@@ -247,6 +247,7 @@ namespace MacAddress.Tests
 
             Assert.Empty(checkedIn);
             Assert.Equal(OldDock, Settings.Default.MacAddressToCheck);
+            Assert.NotEmpty(Settings.Default.JwtAccessToken);
             Assert.Equal(Settings.Default.JwtAccessToken, WebApiService.Instance.ApiRequiredInfo.AccessToken);
             Assert.Equal(1, lastChecked);
         }
