@@ -18,4 +18,4 @@ mono stubs/DeskBookingApi/bin/Debug/net48/DeskBookingApi.exe "$prefix" "${DESKS_
 api=$!
 trap 'kill $api' EXIT
 cd "$out"
-MONO_IOMAP=all mono MacAddress.exe
+mono MacAddress.exe
