@@ -7,7 +7,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 prefix="${API_PREFIX:-http://127.0.0.1:5080/}"
 dotnet build MacAddress.slnx -p:SignInStandIn=true -v quiet -nologo
-out=002_MacAddress/bin/Debug/net48
+out=MacAddress/bin/Debug/net48
 cat > "$out/MacAddress.local.config" <<XML
 <appSettings>
   <add key="ApiUrl" value="${prefix}api/" />
