@@ -67,14 +67,13 @@ namespace GarbeRex
         public async Task<int> EnsureAccountExists()
         {
             var accountExistsId = 0;
-            var accountInformation = TimeZoneInfo.Local;
             try
             {
                 // Each call builds and disposes its own client. The client carries the bearer
                 // token from ApiRequiredInfo, so that must be set before calling.
                 using (var client = WebApiHttpClientManager.Instance.AuthorizedClient(ApiRequiredInfo))
                 {
-                    var httpResponse = await client.GetAsync($"v2/account/ensureAccountExists");
+                    var httpResponse = await client.GetAsync("v2/account/ensureAccountExists");
 
                     if (httpResponse.IsSuccessStatusCode)
                     {
@@ -101,11 +100,9 @@ namespace GarbeRex
         /// <returns></returns>
         public async Task<string> GetApiAccessKey()
         {
-            string ApiAccessKey = string.Empty;
+            string apiAccessKey = string.Empty;
             try
             {
-                var accountInformation = TimeZoneInfo.Local;
-
                 using (var client = WebApiHttpClientManager.Instance.AuthorizedClient(ApiRequiredInfo))
                 {
                     // The request body is fixed and does not depend on ApiRequiredInfo.
@@ -113,12 +110,12 @@ namespace GarbeRex
 
                     var stringContent = new StringContent(JsonConvert.SerializeObject(collection), Encoding.UTF8, "application/json");
 
-                    var httpResponse = await client.PostAsync($"DeskMonitorApiKeyGenerator/GenerateApiKeyForDeskMonitor", stringContent);
+                    var httpResponse = await client.PostAsync("DeskMonitorApiKeyGenerator/GenerateApiKeyForDeskMonitor", stringContent);
 
                     var response = await ParseGenericHttpResponse<string>(httpResponse);
                     if (response != null)
                     {
-                        ApiAccessKey = response.Result;
+                        apiAccessKey = response.Result;
                     }
                 }
             }
@@ -126,7 +123,7 @@ namespace GarbeRex
             {
             }
 
-            return ApiAccessKey;
+            return apiAccessKey;
         }
 
         /// <summary>
@@ -175,10 +172,10 @@ namespace GarbeRex
                 }
 
                 // The dock ID goes into the query string as given, without URL encoding.
-                HttpResponseMessage httpResponse = await client.PostAsync($"deskMonitor/CheckIn?UsbDeviceId=" + usbDockingMacAddress, null);
+                HttpResponseMessage httpResponse = await client.PostAsync("deskMonitor/CheckIn?UsbDeviceId=" + usbDockingMacAddress, null);
                 return await ParseGenericHttpResponseResultOnly<UsbDockingchangeStatusResponse>(httpResponse);
             }
-            catch (System.UnauthorizedAccessException ex)
+            catch (UnauthorizedAccessException ex)
             {
                 LogFactory.Logger.Error(ex);
                 throw ex;
@@ -208,7 +205,7 @@ namespace GarbeRex
 
                 }
 
-                HttpResponseMessage httpResponse = await client.PostAsync($"deskMonitor/CheckOut?UsbDeviceId=" + usbDockingMacAddress, null);
+                HttpResponseMessage httpResponse = await client.PostAsync("deskMonitor/CheckOut?UsbDeviceId=" + usbDockingMacAddress, null);
 
                 var response = await ParseBoolHttpResponse<bool>(httpResponse);
 

@@ -71,7 +71,7 @@ namespace GarbeRex.Utilities
                 client.DefaultRequestHeaders.Add(Constants.AccountTypeHeaderName, "Microsoft");
                 // Booleans are sent as "True" or "False" from bool.ToString().
                 client.DefaultRequestHeaders.Add(Constants.AccountIdHeaderName, info.AccountId.ToString());
-                client.DefaultRequestHeaders.Add(Constants.EmailHeaderName, info.AccountName?.ToString());
+                client.DefaultRequestHeaders.Add(Constants.EmailHeaderName, info.AccountName);
                 client.DefaultRequestHeaders.Add(Constants.UserTimeZoneHeaderName, ConversionHelper.GetCurrentTimeZoneId());
                 client.DefaultRequestHeaders.Add(Constants.IsResidentHeaderName, info.IsResident.ToString());
                 client.DefaultRequestHeaders.Add(Constants.IsMemberHeaderName, info.IsMember.ToString());
@@ -104,9 +104,7 @@ namespace GarbeRex.Utilities
             apiRequiredInfo = info;
 
             HttpClient client = DefaultClient(info);
-            // Sends the header name literally; the same text is stored as
-            // Constants.ApiAccessKeyHeaderName.
-            client.DefaultRequestHeaders.Add("ApiAccessKey", info.ApiAccessKey);
+            client.DefaultRequestHeaders.Add(Constants.ApiAccessKeyHeaderName, info.ApiAccessKey);
            
             return client;
         }
