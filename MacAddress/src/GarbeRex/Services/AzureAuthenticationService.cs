@@ -27,11 +27,11 @@ namespace GarbeRex.Services
         {
             // The scope is built from the web API resource ID, so the token is issued for that API
             // rather than for Microsoft Graph.
-            string[] _scopes = new string[] { Constants.WebApiResourceId + "/user_impersonation" };
+            string[] scopes = new string[] { Constants.WebApiResourceId + "/user_impersonation" };
 
             // An interactive prompt is shown on every call. ConfigureAwait(true) resumes on the
             // calling UI context.
-            return await PublicClientApp.AcquireTokenInteractive(_scopes)
+            return await PublicClientApp.AcquireTokenInteractive(scopes)
                 .ExecuteAsync().ConfigureAwait(true);
         }
 
@@ -60,14 +60,14 @@ namespace GarbeRex.Services
                     }
                 }
 
-                var resResult = await SignInUserAndGetDetails();
+                var msalResult = await SignInUserAndGetDetails();
 
                 webApiService.ApiRequiredInfo = new ApiRequiredInfo()
                 {
-                    AccessToken = resResult.AccessToken
+                    AccessToken = msalResult.AccessToken
                 };
 
-                MacAddress.Properties.Settings.Default["JwtAccessToken"] = resResult.AccessToken;
+                MacAddress.Properties.Settings.Default["JwtAccessToken"] = msalResult.AccessToken;
 
                 int accountId = await webApiService.EnsureAccountExists();
 
@@ -79,7 +79,7 @@ namespace GarbeRex.Services
                 webApiService.ApiRequiredInfo.ApiAccessKey = key;
                 MacAddress.Properties.Settings.Default["ApiAccessKey"] = key;
 
-                res.Email = resResult.Account.Username;
+                res.Email = msalResult.Account.Username;
                 MacAddress.Properties.Settings.Default["AccountName"] = res.Email;
 
                 // Settings assigned above stay in memory until this Save. If an earlier step

@@ -136,7 +136,7 @@ namespace MacAddress.Services
             // Adapters that are up, not loopback and not named "vethernet" qualify. OrderBy puts
             // non-wireless first (false sorts before true), so a wired dock adapter wins over
             // Wi-Fi.
-            var nics = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces().ToList();
+            var nics = NetworkInterface.GetAllNetworkInterfaces().ToList();
             string currentMacAddress = Properties.Settings.Default["CurrentMacAddress"].ToString();
 
             // best description of algorythm: https://stackoverflow.com/a/27567092
@@ -194,8 +194,8 @@ namespace MacAddress.Services
         {
             if (macAddress != null)
             {
-                bool CheckOut = await VelroRelApiCall.CheckoutDesk(macAddress);
-                if (CheckOut)
+                bool checkedOut = await VelroRelApiCall.CheckoutDesk(macAddress);
+                if (checkedOut)
                 {
                     Properties.Settings.Default["MacAddressToCheck"] = string.Empty;
 
@@ -211,8 +211,7 @@ namespace MacAddress.Services
             // Read the stored address only after taking the semaphore, so this pass sees what the
             // previous pass stored.
             await semaphoreSlim.WaitAsync();
-            var temp = Properties.Settings.Default["MacAddressToCheck"];
-            string macAddressToCheck = temp.ToString();
+            string macAddressToCheck = Properties.Settings.Default["MacAddressToCheck"].ToString();
             try
             {
                 // Offline passes change no state and call no API.
@@ -221,7 +220,7 @@ namespace MacAddress.Services
                     LogFactory.Logger.Info("No Internet");
                     return;
                 }
-                var nics = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces().ToList();
+                var nics = NetworkInterface.GetAllNetworkInterfaces().ToList();
                 // best description of algorythm: https://stackoverflow.com/a/27567092
                 var nic = nics.Where(x => x.OperationalStatus == OperationalStatus.Up && x.NetworkInterfaceType != NetworkInterfaceType.Loopback && !x.Name.ToLower().Contains("vethernet")).OrderBy(x => x.NetworkInterfaceType == NetworkInterfaceType.Wireless80211).FirstOrDefault();
                 string newMacAddress = nic.GetPhysicalAddress().ToString();               

@@ -21,8 +21,7 @@ namespace MacAddress.Services
 
             try
             {
-                var response = await webApiService.CheckDeskIn(macAddress);
-                return response;
+                return await webApiService.CheckDeskIn(macAddress);
             }
             catch (UnauthorizedAccessException)
             {
