@@ -42,10 +42,10 @@ namespace MacAddress.Tests
     }
 
     /// <summary>
-    /// The jobs of shared/JOBS.md that run here, through the program's own classes, against the
+    /// Sign-in, sign-out, check-in and check-out through the program's own classes, against the
     /// API replacement and the sign-in stand-in.
     /// </summary>
-    public class JobTests : IClassFixture<DeskBookingApiFixture>
+    public class DeskMonitorTests : IClassFixture<DeskBookingApiFixture>
     {
         private const string Account = "ada@example.com";
         private const string OldDock = "AABBCCDDEEFF";
@@ -55,7 +55,7 @@ namespace MacAddress.Tests
         private readonly List<UsbDockingchangeStatusResponse> checkedIn = new List<UsbDockingchangeStatusResponse>();
         private int lastChecked;
 
-        public JobTests(DeskBookingApiFixture api)
+        public DeskMonitorTests(DeskBookingApiFixture api)
         {
             this.api = api;
             Settings.Default.Reset();
