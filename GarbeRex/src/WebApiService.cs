@@ -154,13 +154,12 @@ namespace GarbeRex
 
 
         /// <summary>
-        /// Returns null when local port 443 is in use, when the response cannot be parsed or when
-        /// any error occurs. A forbidden response instead throws UnauthorizedAccessException to the
-        /// caller.
+        /// Returns null when local port 443 is in use, when the server answers an error status, when
+        /// the response cannot be parsed or when any error occurs. A forbidden response instead
+        /// throws UnauthorizedAccessException to the caller.
         /// </summary>
         public async Task<ResultGeneric<UsbDockingchangeStatusResponse>> CheckDeskIn(string usbDockingMacAddress)
         {
-            // The client is not disposed here, unlike the clients in the methods above.
             HttpClient client = WebApiHttpClientManager.Instance.ApiAccessKeyAuthorizedClient(ApiRequiredInfo,true);
             try
             {
@@ -173,6 +172,10 @@ namespace GarbeRex
 
                 // The dock ID goes into the query string as given, without URL encoding.
                 HttpResponseMessage httpResponse = await client.PostAsync("deskMonitor/CheckIn?UsbDeviceId=" + usbDockingMacAddress, null);
+                if (!httpResponse.IsSuccessStatusCode)
+                {
+                    return null;
+                }
                 return await ParseGenericHttpResponseResultOnly<UsbDockingchangeStatusResponse>(httpResponse);
             }
             catch (UnauthorizedAccessException ex)
@@ -184,14 +187,17 @@ namespace GarbeRex
             {
                 return null;
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
 
 
 
         /// <summary>
-        /// Returns true only when the body parses as a boolean. A body of "false" still returns
-        /// true, because IsSuccess is set whenever parsing succeeds.
+        /// Returns true only when the body parses as the boolean true.
         /// </summary>
         public async Task<bool> CheckDeskOut(string usbDockingMacAddress)
         {
@@ -209,7 +215,7 @@ namespace GarbeRex
 
                 var response = await ParseBoolHttpResponse<bool>(httpResponse);
 
-                return response.IsSuccess;
+                return response.IsSuccess && response.Result;
             }
             catch (UnauthorizedAccessException ex)
             {
@@ -219,6 +225,10 @@ namespace GarbeRex
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 

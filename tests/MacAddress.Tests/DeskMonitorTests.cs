@@ -201,6 +201,19 @@ namespace MacAddress.Tests
         }
 
         [Fact]
+        public async Task ARefusedCheckOutKeepsTheAddress()
+        {
+            await authenticationService.SignIn();
+            Settings.Default.MacAddressToCheck = OldDock;
+
+            await pollingService.CheckOutAsync(OldDock);
+
+            Assert.Contains($"CheckOut?UsbDeviceId={OldDock} -> 200 false", api.Calls.ToString());
+            Assert.Equal(OldDock, Settings.Default.MacAddressToCheck);
+            Assert.Empty(checkedIn);
+        }
+
+        [Fact]
         public async Task OfflinePassCallsNothing()
         {
             await authenticationService.SignIn();
