@@ -36,6 +36,7 @@ namespace MacAddress.Services
         private readonly AutoResetEvent autoResetEvent = new AutoResetEvent(true);
         private static IWebApiService webApiService = WebApiService.Instance;
         private Form1 form;
+        private Task macAddressLoop;
         public CheckingPollingService(Form1 _form)
         {
             form = _form;
@@ -107,6 +108,12 @@ namespace MacAddress.Services
                                     break;
                                 }
                             }
+                            else
+                            {
+                                // Signed out: wait a second before looking for a JWT again,
+                                // instead of spinning.
+                                await Task.Delay(1000);
+                            }
                         }
                     }
                     finally
@@ -117,8 +124,9 @@ namespace MacAddress.Services
                 }
             });
 
-            // This loop has no cancellation token and runs until the process exits.
-            Task.Run(async () => {
+            // This loop has no cancellation token and runs until the process exits, so it is
+            // started only by the first Start.
+            macAddressLoop = macAddressLoop ?? Task.Run(async () => {
                 while (true)
                 {
                     getCurrentMacAddress();
@@ -180,8 +188,11 @@ namespace MacAddress.Services
                     Properties.Settings.Default["MacAddressToCheck"] = macAddress;
                     CheckedInChange?.Invoke(this, response?.Result);
                 }
-                // Listeners also get the result when no desk is found, including a null result.
-                CheckedInChange?.Invoke(this, response?.Result);
+                else
+                {
+                    // Listeners also get the result when no desk is found, including a null result.
+                    CheckedInChange?.Invoke(this, response?.Result);
+                }
                 LastCheckedChanged?.Invoke(null, "");
             }   
         }
@@ -223,7 +234,8 @@ namespace MacAddress.Services
                 var nics = NetworkInterface.GetAllNetworkInterfaces().ToList();
                 // best description of algorythm: https://stackoverflow.com/a/27567092
                 var nic = nics.Where(x => x.OperationalStatus == OperationalStatus.Up && x.NetworkInterfaceType != NetworkInterfaceType.Loopback && !x.Name.ToLower().Contains("vethernet")).OrderBy(x => x.NetworkInterfaceType == NetworkInterfaceType.Wireless80211).FirstOrDefault();
-                string newMacAddress = nic.GetPhysicalAddress().ToString();               
+                // No qualifying adapter gives an empty address, as getCurrentMacAddress reports it.
+                string newMacAddress = nic?.GetPhysicalAddress().ToString() ?? string.Empty;
                 // Check out the old desk before checking in, so the user is never held at two
                 // desks.
                 if (newMacAddress != macAddressToCheck)
