@@ -36,9 +36,10 @@ namespace MacAddress
                 LogFactory.Logger.Error("Exception caught of in the highest level");
                 LogFactory.Logger.Error(t.Exception);
 
-                // An unhandled UI-thread exception restarts the app: it launches the executable
-                // from the startup folder, then kills this process, so the tray tool never stays
-                // stopped.
+                // An unhandled UI-thread exception restarts the app: it closes the single-instance
+                // mutex so the new copy can take it, launches the executable from the startup
+                // folder, then kills this process, so the tray tool never stays stopped.
+                mutex.Close();
                 System.Diagnostics.Process.Start(System.IO.Path.Combine(Application.StartupPath, "MacAddress.exe"));
                 System.Diagnostics.Process.GetCurrentProcess().Kill();
             }
