@@ -1,3 +1,4 @@
+using MacAddress.Common.Logging;
 using Microsoft.Identity.Client;
 using GarbeRex.Models;
 using GarbeRex.Models.Results;
@@ -90,8 +91,9 @@ namespace GarbeRex.Services
 
                 return res;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogFactory.Logger.Error(ex);
             }
 
             return null;
