@@ -58,6 +58,8 @@ namespace MacAddress.Tests
         public DeskMonitorTests(DeskBookingApiFixture api)
         {
             this.api = api;
+            // Mono's Reset clears only values already loaded, so load them before resetting.
+            _ = Settings.Default.AccountName;
             Settings.Default.Reset();
             Environment.SetEnvironmentVariable("SIGNIN_STANDIN_ACCOUNT", Account);
             File.WriteAllText(api.DesksPath, "{}");
@@ -133,10 +135,12 @@ namespace MacAddress.Tests
         [Fact]
         public async Task SignOutResetsTheSettingsAndTheWindow()
         {
-            await authenticationService.SignIn();
             using (var form = new Form1())
             {
+                // Shown before signing in, so Form1_Load resumes nothing and starts no polling loop
+                // that would outlive this test and race the others on the shared settings.
                 form.Show();
+                await authenticationService.SignIn();
                 await form.signOut();
 
                 Assert.Equal("", Settings.Default.JwtAccessToken);

@@ -8,6 +8,8 @@ namespace MacAddress.Tests
         [Fact]
         public void OpensSignedOutWithTheSignInButton()
         {
+            // Mono's Reset clears only values already loaded, so load them before resetting.
+            _ = MacAddress.Properties.Settings.Default.AccountName;
             MacAddress.Properties.Settings.Default.Reset();
             using (var form = new Form1())
             {
